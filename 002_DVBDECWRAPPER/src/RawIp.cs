@@ -1,0 +1,176 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+
+namespace DVBDECWRAPPER
+{
+    public class RawIp : IDisposable
+    {
+        private bool m_Opened;
+        private byte[] m_SourceAddr;
+        private byte[] m_FixedDstAddr;
+        private int m_FixedDstPort;
+        private Socket m_RawTxSocket;
+        private Object m_Lock;
+
+        public RawIp()
+        {
+            m_Opened = false;
+            m_SourceAddr = null;
+            m_FixedDstAddr = null;
+            m_Lock = new Object();
+        }
+
+        private void Release()
+        {
+            Close();
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Open(byte[] dstAddress, int dstPort)
+        {
+            lock (m_Lock)
+            {
+                if (Open() == false)
+                    return false;
+                m_FixedDstAddr = (byte[])dstAddress.Clone();
+                m_FixedDstPort = dstPort;
+            }
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Open()
+        {
+            lock (m_Lock)
+            {
+                if (m_Opened)
+                    return false;
+                m_RawTxSocket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.IP);
+                m_RawTxSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AcceptConnection, true);
+                m_Opened = true;
+                m_FixedDstAddr = null;
+                m_SourceAddr = null;
+            }
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Close()
+        {
+            lock (m_Lock)
+            {
+                if (m_Opened)
+                {
+                    m_RawTxSocket.Close();
+                }
+                m_Opened = false;
+                m_FixedDstAddr = null;
+            }
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool CheckPacket(byte* pAlp, int PacketSize)
+        {
+            if (PacketSize < 2 || PacketSize > 4096)
+                return false;
+            UInt32 len;
+
+            int j = *(pAlp + 0);
+            int j1 = *(pAlp + 1);
+            len = (UInt32)((((j & 0x7)) << 8) + j1);
+            UInt32 pt = (UInt32)(j >> 5);
+            if (pt == 4)
+                len += 5;
+            else if (pt == 6)
+                len += 2;
+            else if (pt == 7)
+            {
+                int v1 = ((j >> 1) & 0xf);
+                int lis = (v1 != 0) ? v1 : 16;
+                int hef = (j & 1);
+                bool fragmented = false;
+                len = 1;
+                if (hef != 0)
+                {
+                    len = 2;
+                    if ((j1 >> 7) != 0 && lis > 1)
+                    {
+                        len = (UInt32)((lis - 1) * 184 + (189));
+                        fragmented = true;
+                    }
+                }
+                if (!fragmented)
+                    len = (UInt32)(lis * 187) + len;
+
+            }
+            else
+            {
+                byte nHiLis = (byte)((j & 0x18));
+                if (nHiLis == 0)
+                    len += 2;
+                else if (nHiLis == 8)
+                {
+                    if (PacketSize < 3)
+                        return false;
+                    int v0 = 3;
+                    int k = *(pAlp + 2);
+                    len = (UInt32)(((k & 0xf8) << 8) + len + 3);
+                    if ((k & 2) != 0)
+                    {
+                        len++;
+                        v0 = 4;
+                    }
+                    if ((k & 1) != 0)
+                    {
+                        if (v0 + 1 >= PacketSize)
+                            return false;
+                        len = (UInt32)(*(pAlp + v0 + 1) + len + 3);
+                    }
+                }
+                else if (nHiLis == 0x10)
+                {
+                    if (PacketSize < 3)
+                        return false;
+                    len += 3;
+                    int v3 = 3;
+                    int l = *(pAlp + 2);
+                    if ((l & 2) != 0)
+                    {
+                        len++;
+                        v3 = 4;
+                    }
+                    if ((l & 1) != 0)
+                    {
+                        if (v3 + 1 >= PacketSize)
+                            return false;
+                        len = (UInt32)(*(pAlp + v3 + 1) + len + 3);
+                    }
+                }
+                else if (nHiLis == 0x18)
+                {
+                    if (PacketSize < 3)
+                        return false;
+                    int m = *(pAlp + 2);
+                    len = (UInt32)((((((m >> 1) & 7) * 12) + 16) >> 3) + len + 3);
+                    if ((m & 1) != 0)
+                        len++;
+                }
+            }
+            return ((UInt32)PacketSize == len) ? true : false;
+        }
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+                Close();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
