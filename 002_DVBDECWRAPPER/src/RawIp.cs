@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Net;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 
@@ -47,7 +48,7 @@ namespace DVBDECWRAPPER
             {
                 if (m_Opened)
                     return false;
-                m_RawTxSocket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.IP);
+                m_RawTxSocket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.Raw);
                 m_RawTxSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AcceptConnection, true);
                 m_Opened = true;
                 m_FixedDstAddr = null;
@@ -67,6 +68,54 @@ namespace DVBDECWRAPPER
                 }
                 m_Opened = false;
                 m_FixedDstAddr = null;
+            }
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool SetSourceAddr(byte[] srcAddress)
+        {
+            lock (m_Lock)
+            {
+                if (!m_Opened)
+                    return false;
+                m_SourceAddr = (byte[])srcAddress.Clone();
+                try
+                {
+                    m_RawTxSocket.Bind(new IPEndPoint(new IPAddress(m_SourceAddr), 0));
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Send(byte[] pIp, int PacketSize)
+        {
+            lock (m_Lock)
+            {
+                if (!m_Opened || PacketSize < 20)
+                    return false;
+                IPEndPoint dst;
+                if (m_FixedDstAddr != null)
+                    dst = new IPEndPoint(new IPAddress(m_FixedDstAddr), m_FixedDstPort);
+                else
+                {
+                    byte[] dstAddr = new byte[4];
+                    Array.Copy(pIp, 16, dstAddr, 0, 4);
+                    dst = new IPEndPoint(new IPAddress(dstAddr), 0);
+                }
+                try
+                {
+                    m_RawTxSocket.SendTo(pIp, 0, PacketSize, SocketFlags.None, dst);
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
             }
             return true;
         }
