@@ -17,6 +17,10 @@ namespace Atsc3Xpert
         /// Kept from Open because every record must use the same link type as the file header.
         /// </summary>
         bool _ethernetLinkType;
+        /// <summary>
+        /// MPEG-TS recordings hold the packets as they come, with no pcap header or record headers.
+        /// </summary>
+        bool _writeRaw;
         bool _recordingBusy;
         DateTime _recordStartTime;
         DateTime _recordEndTime;
@@ -38,6 +42,19 @@ namespace Atsc3Xpert
         public long NumWritten { get { return _recordNumBytes; } }
         public TimeSpan Duration { get { if (IsBusy) return DateTime.Now - _recordStartTime; else return _recordEndTime - _recordStartTime; } }
 
+
+        public void Open(string filename, RecordFormatType type)
+        {
+            lock (_recordLock)
+            {
+                // While a recording is running nothing changes, the mode included.
+                if (_recordingBusy)
+                    return;
+
+                _writeRaw = (type == RecordFormatType.MPEG_TS);
+                Open(filename, type == RecordFormatType.ALP_ETHERNET || type == RecordFormatType.ROUTE_MMT_ETHERNET);
+            }
+        }
 
         public void Open(string filename, bool ethernetLinkType)
         {
@@ -66,7 +83,8 @@ namespace Atsc3Xpert
                     _ethernetLinkType = ethernetLinkType;
 
                     // Write the header
-                    _dvbDec.WritePcapHeader(_recordBinaryWriter, ethernetLinkType);
+                    if (!_writeRaw)
+                        _dvbDec.WritePcapHeader(_recordBinaryWriter, ethernetLinkType);
 
                 }
             }
@@ -81,7 +99,10 @@ namespace Atsc3Xpert
                     return;
 
                 // Write the data
-                _dvbDec.WritePcapRecord(_recordBinaryWriter, pData, Length, WriteAlp, _ethernetLinkType);
+                if (_writeRaw)
+                    _recordBinaryWriter.Write(pData, 0, Length);
+                else
+                    _dvbDec.WritePcapRecord(_recordBinaryWriter, pData, Length, WriteAlp, _ethernetLinkType);
 
                 // Update the counter
                 _recordNumBytes = _recordNumBytes + Length;
@@ -98,6 +119,7 @@ namespace Atsc3Xpert
                 // Cleared first so Duration stops at the end time even if closing the file throws.
                 _recordingBusy = false;
                 _recordEndTime = DateTime.Now;
+                _writeRaw = false;
 
                 // Close the file
                 if (_recordFileStream != null)

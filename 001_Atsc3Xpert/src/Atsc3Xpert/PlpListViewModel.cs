@@ -7,6 +7,9 @@ namespace Atsc3Xpert
 {
     public partial class PlpListViewModel : ObservableCollection<PlpInfoViewModel>
     {
+        private Dispatcher _dispatcher;
+        private ObservableCollection<int> _plpSelectionList;
+
         public PlpListViewModel ()
         {
             PlpInfoViewModel vmP = new PlpInfoViewModel ();

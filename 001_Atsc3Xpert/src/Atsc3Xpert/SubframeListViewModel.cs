@@ -7,6 +7,9 @@ namespace Atsc3Xpert
 {
     public partial class SubframeListViewModel : ObservableCollection<SubframeInfoViewModel>
     {
+        private Dispatcher _dispatcher;
+        private ObservableCollection<int> _subframesSelectionList;
+
         /// <summary>
         /// Parameterless form for design-time or default use: holds one placeholder entry, leaves
         /// the dispatcher and selection list null, so the other methods here fail on an instance

@@ -67,7 +67,7 @@ namespace StreamXpert
                 // leading whitespace would make LoadXml throw.
                 document.LoadXml(@"
                     <?xml version = '1.0' encoding = 'UTF-8'?>
-                    <StreamXpertConfig xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance\' xsi:noNamespaceSchemaLocation='StreamXpertConfig.xsd' file_version='310'>
+                    <StreamXpertConfig xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xsi:noNamespaceSchemaLocation='StreamXpertConfig.xsd' file_version='310'>
                         <GlobalOptions>
                             <Environment>
                                 <DisplayFormats>
