@@ -42,5 +42,20 @@ namespace DTAPI
         {
             return DtapiResult.NotAttached;
         }
+
+        /// <summary>
+        /// Reads one packet, waiting at most 100 ms; a timeout gives 0 bytes.
+        /// </summary>
+        public int Read(byte[] buf, out int numBytes)
+        {
+            numBytes = 0;
+            return DtapiResult.NotAttached;
+        }
+
+        public int GetStatus(out DtAtsc3Status status)
+        {
+            status = null;
+            return DtapiResult.NotAttached;
+        }
     }
 }

@@ -1,19 +1,38 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using System.Windows;
 using System.Windows.Threading;
 using DTAPI;
 using DVBDECWRAPPER;
+using WPFTicker;
 
 namespace Atsc3Xpert
 {
     /// <summary>
     /// Drives the receiver for the window: opens and tunes the demodulator, keeps the output
-    /// settings, records, and forwards IP packets.
+    /// settings, records, and forwards IP packets. While open, a receive thread takes the packets
+    /// and a status timer fills the charts, the PLP and subframe lists and the LDPC ticker.
     /// </summary>
     public class DemodHandler
     {
+        /// <summary>
+        /// Where the StreamXpert analyzer listens for ALP, as its config is written.
+        /// </summary>
+        private static readonly IPEndPoint SxEndpoint = new IPEndPoint(IPAddress.Loopback, 1234);
+
+        /// <summary>
+        /// The ticker spreads 120 samples over its width.
+        /// </summary>
+        private const int LdpcGraphSamples = 120;
+        /// <summary>
+        /// One ticker sample per 10 status readings, taken once a second.
+        /// </summary>
+        private const int LdpcReadingsPerSample = 10;
+
         private Dispatcher _dispatcher;
         private Atsc3XpertWindow _window;
         private DemodData _demodData;
@@ -43,6 +62,16 @@ namespace Atsc3Xpert
 
         private Atsc3PrbsChecker _prbsChecker;
 
+        private Thread _receiveThread;
+        private volatile bool _receiveStop;
+        private UdpClient _sxClient;
+
+        private DispatcherTimer _statusTimer;
+        private int _ldpcReadings;
+        private int _ldpcSum;
+        private int _ldpcMax;
+        private long _ldpcSequenceNumber;
+
         public DemodHandler(Dispatcher dispatcher, Atsc3XpertWindow window)
         {
             _dispatcher = dispatcher;
@@ -55,6 +84,11 @@ namespace Atsc3Xpert
             _recordFilename = "";
             _rawIp = new RawIp();
             _prbsChecker = new Atsc3PrbsChecker();
+            _sxClient = new UdpClient();
+
+            _statusTimer = new DispatcherTimer(DispatcherPriority.Normal, dispatcher);
+            _statusTimer.Interval = TimeSpan.FromSeconds(1);
+            _statusTimer.Tick += new EventHandler(StatusTimerTick);
 
             // The window takes an empty receiver list as no valid licence.
             Dtapi.DeviceScan(out _devices);
@@ -188,6 +222,12 @@ namespace Atsc3Xpert
             _channel.SetTxIdMode(_txIdEnabled, _txId);
             _channel.Tune(frequency);
             _isOpen = true;
+
+            _receiveStop = false;
+            _receiveThread = new Thread(ReceiveLoop);
+            _receiveThread.IsBackground = true;
+            _receiveThread.Start();
+            _statusTimer.Start();
         }
 
         public void Close()
@@ -195,8 +235,109 @@ namespace Atsc3Xpert
             if (!_isOpen)
                 return;
             _isOpen = false;
+            _statusTimer.Stop();
+            // A read waits at most 100 ms, so the thread soon sees the stop. The unhandled
+            // exception handler may close from the receive thread itself, which must not join.
+            _receiveStop = true;
+            if (_receiveThread != Thread.CurrentThread)
+                _receiveThread.Join();
             _channel.Detach();
             _device.Detach();
+
+            // A reopened demodulator lists only what it reports.
+            _plpList.ClearAll();
+            _plpList.ClearPlpSelectionIds();
+            _subframeList.ClearAll();
+            _subframeList.ClearSubframeSelectionIds();
+        }
+
+        /// <summary>
+        /// Takes the demodulator's packets one at a time to the recorder, the IP forwarding and
+        /// the analyzer. It never waits on the dispatcher, so Close can join it from the UI thread.
+        /// </summary>
+        private void ReceiveLoop()
+        {
+            byte[] buf = new byte[65536];
+            int numBytes;
+            while (!_receiveStop)
+            {
+                if (_channel.Read(buf, out numBytes) != DtapiResult.Ok)
+                    break;
+                if (numBytes == 0)
+                    continue;
+
+                if (_streamRecorder.IsBusy)
+                    _streamRecorder.Write(buf, numBytes, _outFormat == OutFormatType.ALP);
+                // ROUTE/MMT output is IP packets.
+                if (_ipForwarding && _outFormat == OutFormatType.ROUTE_MMT)
+                    _rawIp.Send(buf, numBytes);
+                if (_sxForwarding && _outFormat == OutFormatType.ALP)
+                    _sxClient.Send(buf, numBytes, SxEndpoint);
+            }
+        }
+
+        private void StatusTimerTick(Object sender, EventArgs e)
+        {
+            if (_streamRecorder.IsBusy)
+                UpdateFileRecorderStatus();
+
+            DtAtsc3Status status;
+            if (_channel.GetStatus(out status) != DtapiResult.Ok)
+                return;
+
+            _window._qamChart.DataUpdate(ToPoints(status.Constellation));
+            _window._irChart.DataUpdate(ToPoints(status.ImpulseResponse));
+            _window._merTransferChart.DataUpdate(ToPoints(status.TransferFunction));
+
+            foreach (DtPlpInfo plp in status.Plps)
+            {
+                PlpInfoViewModel plpInfo = new PlpInfoViewModel();
+                plpInfo.Id = plp.PlpId;
+                plpInfo.FecType = plp.FecType;
+                plpInfo.CodeRate = plp.CodeRate;
+                _plpList.AddPlp(plpInfo);
+                _plpList.AddPlpSelectionId(plp.PlpId);
+            }
+            for (int idx = 0; idx < status.NumSubframes; idx++)
+            {
+                SubframeInfoViewModel subframe = new SubframeInfoViewModel();
+                subframe.Idx = idx;
+                _subframeList.AddSubframe(subframe);
+                _subframeList.AddSubframeSelectionId(idx);
+            }
+
+            _ldpcReadings++;
+            _ldpcSum += status.LdpcIterations;
+            _ldpcMax = Math.Max(_ldpcMax, status.LdpcIterations);
+            if (_ldpcReadings == LdpcReadingsPerSample)
+            {
+                GraphDataItem item = new GraphDataItem();
+                item.DataValue = (double)_ldpcSum / _ldpcReadings;
+                item.DataValueMax = _ldpcMax;
+                item.TimeSampled = DateTime.Now;
+                item.SampleSequenceNumber = _ldpcSequenceNumber++;
+                if (_demodData.LdpcGraphdata.Count == LdpcGraphSamples)
+                    _demodData.LdpcGraphdata.RemoveAt(0);
+                _demodData.LdpcGraphdata.Add(item);
+                RestartLdpcAccumulation();
+            }
+        }
+
+        private static List<Point> ToPoints(DtPoint[] points)
+        {
+            List<Point> list = new List<Point>(points.Length);
+            foreach (DtPoint point in points)
+            {
+                list.Add(new Point(point.X, point.Y));
+            }
+            return list;
+        }
+
+        private void RestartLdpcAccumulation()
+        {
+            _ldpcReadings = 0;
+            _ldpcSum = 0;
+            _ldpcMax = 0;
         }
 
         public void SetFrequency(long frequency)
@@ -223,6 +364,7 @@ namespace Atsc3Xpert
         public void ResetCounters()
         {
             _demodData.LdpcGraphdata.Clear();
+            RestartLdpcAccumulation();
             _prbsChecker.Clear();
         }
 
