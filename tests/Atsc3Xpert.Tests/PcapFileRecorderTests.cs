@@ -15,14 +15,6 @@ namespace Atsc3Xpert.Tests
             File.Delete(_otherPath);
         }
 
-        private static byte[] Bytes(int length, byte first)
-        {
-            byte[] data = new byte[length];
-            for (int i = 0; i < length; i++)
-                data[i] = (byte)(first + i);
-            return data;
-        }
-
         private byte[] Record(RecordFormatType type, byte[] packet, bool writeAlp)
         {
             PcapFileRecorder recorder = new PcapFileRecorder();
@@ -48,8 +40,8 @@ namespace Atsc3Xpert.Tests
         [Fact]
         public void IpRawRecordingHoldsTheHeaderAndOneRecordPerWrite()
         {
-            byte[] first = Bytes(30, 0x45);
-            byte[] second = Bytes(20, 0x10);
+            byte[] first = TestData.Bytes(30, 0x45);
+            byte[] second = TestData.Bytes(20, 0x10);
             PcapFileRecorder recorder = new PcapFileRecorder();
             recorder.Open(_path, RecordFormatType.ROUTE_MMT_IPRAW);
             recorder.Write(first, first.Length, false);
@@ -77,7 +69,7 @@ namespace Atsc3Xpert.Tests
         [Fact]
         public void EthernetRecordingAddsTheEthernetHeader()
         {
-            byte[] packet = Bytes(30, 0x45);
+            byte[] packet = TestData.Bytes(30, 0x45);
             byte[] file = Record(RecordFormatType.ROUTE_MMT_ETHERNET, packet, false);
 
             Assert.Equal(1, Int32At(file, 20));
@@ -91,7 +83,7 @@ namespace Atsc3Xpert.Tests
         [Fact]
         public void AlpRecordingWrapsEachPacketInIpv4AndUdpToTheAnalyzer()
         {
-            byte[] alp = Bytes(12, 0x00);
+            byte[] alp = TestData.Bytes(12, 0x00);
             byte[] file = Record(RecordFormatType.ALP_IPRAW, alp, true);
 
             Assert.Equal(101, Int32At(file, 20));
@@ -115,14 +107,14 @@ namespace Atsc3Xpert.Tests
         [Fact]
         public void MpegTsRecordingHoldsExactlyTheBytesWritten()
         {
-            byte[] packet = Bytes(188, 0x47);
+            byte[] packet = TestData.Bytes(188, 0x47);
             Assert.Equal(packet, Record(RecordFormatType.MPEG_TS, packet, false));
         }
 
         [Fact]
         public void OpenWhileBusyKeepsTheFirstFileAndItsMode()
         {
-            byte[] packet = Bytes(188, 0x47);
+            byte[] packet = TestData.Bytes(188, 0x47);
             PcapFileRecorder recorder = new PcapFileRecorder();
             recorder.Open(_path, RecordFormatType.MPEG_TS);
             recorder.Open(_otherPath, RecordFormatType.ROUTE_MMT_ETHERNET);
@@ -136,7 +128,7 @@ namespace Atsc3Xpert.Tests
         [Fact]
         public void WriteWhenNotRecordingWritesNothing()
         {
-            byte[] packet = Bytes(30, 0x45);
+            byte[] packet = TestData.Bytes(30, 0x45);
             PcapFileRecorder recorder = new PcapFileRecorder();
             recorder.Write(packet, packet.Length, false);
             Assert.Equal(0, recorder.NumWritten);
