@@ -309,7 +309,10 @@ namespace WPFTicker
 
         private void DataValues_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            ObtainPointsForValues();
+            // Each redraw moves the time axis by one sample, so a removal waits for the add of the
+            // sample that replaces it.
+            if (e.Action != NotifyCollectionChangedAction.Remove)
+                ObtainPointsForValues();
         }
 
         // Using a DependencyProperty as the backing store for DataValues.  This enables animation, styling, binding, etc...
@@ -338,7 +341,10 @@ namespace WPFTicker
             }
             else
             {
-                ((ThreadSafeObservableCollection<GraphDataItem>)e.NewValue).CollectionChanged += graph.DataValues_CollectionChanged;
+                if (e.OldValue != null)
+                    ((ThreadSafeObservableCollection<GraphDataItem>)e.OldValue).CollectionChanged -= graph.DataValues_CollectionChanged;
+                if (e.NewValue != null)
+                    ((ThreadSafeObservableCollection<GraphDataItem>)e.NewValue).CollectionChanged += graph.DataValues_CollectionChanged;
             }
             
         }

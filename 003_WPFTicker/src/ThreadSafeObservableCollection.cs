@@ -30,7 +30,8 @@ namespace WPFTicker
             : base()
         {
             _dispatcher = Dispatcher.CurrentDispatcher;
-            _lock = new ReaderWriterLockSlim();
+            // Recursion lets a change handler, which runs inside the write lock, call ToSyncArray.
+            _lock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
         }
 
         /// <summary>
@@ -134,8 +135,8 @@ namespace WPFTicker
             {
                 //----- Read Index Lock -----
                 _lock.EnterReadLock();
-                // With its default recursion policy, ReaderWriterLockSlim throws if the write lock
-                // is requested while the read lock is held, so the read lock is released first.
+                // ReaderWriterLockSlim throws if the write lock is requested while the read lock is
+                // held, so the read lock is released first.
                 var count = Count;
                 _lock.ExitReadLock();
 
@@ -178,11 +179,7 @@ namespace WPFTicker
                 _lock.EnterWriteLock();
                 try
                 {
-                    // Removals raise no CollectionChanged, so views and the graph redraw only on
-                    // the next insert, set or clear.
-                    _suppressNotification = true;
                     base.RemoveItem(index);
-                    _suppressNotification = false;
                 }
                 finally
                 {

@@ -126,6 +126,16 @@ namespace Atsc3Xpert.Tests
         }
 
         [Fact]
+        public void OpenOnAPathThatCannotBeCreatedThrowsAndDoesNotRecord()
+        {
+            string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "capture.pcap");
+            PcapFileRecorder recorder = new PcapFileRecorder();
+
+            Assert.Throws<DirectoryNotFoundException>(() => recorder.Open(missing, RecordFormatType.ROUTE_MMT_IPRAW));
+            Assert.False(recorder.IsBusy);
+        }
+
+        [Fact]
         public void WriteWhenNotRecordingWritesNothing()
         {
             byte[] packet = TestData.Bytes(30, 0x45);

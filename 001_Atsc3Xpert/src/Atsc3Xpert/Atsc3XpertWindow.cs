@@ -329,7 +329,14 @@ namespace Atsc3Xpert
           _dec._ethernetLinkType = EthernetLinkType;
           _dec.DemodData.RecordFilename = Path.GetFileName(SelectedFileName);
 
-          _dec._streamRecorder.Open(SelectedFileName, type);
+          try
+          {
+            _dec._streamRecorder.Open(SelectedFileName, type);
+          }
+          catch (Exception ex)
+          {
+            MessageBox.Show(string.Format("The recording could not be started:\n\n{0}", ex.Message), "Recording failed", MessageBoxButton.OK, MessageBoxImage.Error);
+          }
         }
       }
 

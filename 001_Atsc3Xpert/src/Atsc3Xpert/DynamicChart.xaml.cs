@@ -59,7 +59,7 @@ namespace Atsc3Xpert
                 _plotter.Children.Remove(_lineGraph);
             }
 
-            _plotter.AddLineGraph(PointDataSource, (Pen)null,
+            _lineGraph = _plotter.AddLineGraph(PointDataSource, (Pen)null,
                         new CirclePointMarker { Size = 2.0, Fill = Brushes.DarkBlue }, (Description)null);
 
             if (_plotter.Legend != null)

@@ -75,9 +75,6 @@ namespace Atsc3Xpert
 
                     _recordNumBytes = 0;
                     _recordStartTime = DateTime.Now;
-                    // Busy is set before the header is written, so if the header write throws,
-                    // Write still appends to the file.
-                    _recordingBusy = true;
 
                     // We need to know what the PCAP data type is here- IP or ETHERNET? Different header!
                     _ethernetLinkType = ethernetLinkType;
@@ -86,9 +83,17 @@ namespace Atsc3Xpert
                     if (!_writeRaw)
                         _dvbDec.WritePcapHeader(_recordBinaryWriter, ethernetLinkType);
 
+                    // Busy is set only once the header is written, so a failed open records nothing.
+                    _recordingBusy = true;
                 }
             }
-            catch { }
+            catch
+            {
+                // The file is released and the error goes on to the caller.
+                if (_recordFileStream != null)
+                    _recordFileStream.Close();
+                throw;
+            }
         }
 
         public void Write(byte[] pData, int Length, bool WriteAlp)
