@@ -69,33 +69,33 @@ namespace DVBDECWRAPPER
         private void O151TableInit()
         {
             m_O151Table = new UInt16[256];
-            UInt32 v0;
+            UInt32 remainder;
             int i = 0;
             do
             {
 
                 // With i below 256, only bits 23 to 30 can be set. Each step's constant clears the
                 // bit it tests, so those bits end at zero; for i=1, 0x800000 becomes 0x21.
-                v0 = (UInt32)(i << 23);
-                if ((v0 & 0x40000000) != 0)
-                    v0 = v0 ^ 0x40001080;
-                if ((v0 & 0x20000000) != 0)
-                    v0 = v0 ^ 0x20000840;
-                if ((v0 & 0x10000000) != 0)
-                    v0 = v0 ^ 0x10000420;
-                if ((v0 & 0x8000000) != 0)
-                    v0 = v0 ^ 0x08000210;
-                if ((v0 & 0x4000000) != 0)
-                    v0 = v0 ^ 0x04000108;
-                if ((v0 & 0x2000000) != 0)
-                    v0 = v0 ^ 0x02000084;
-                if ((v0 & 0x1000000) != 0)
-                    v0 = v0 ^ 0x01000042;
-                if ((v0 & 0x800000) != 0)
-                    v0 = v0 ^ 0x00800021;
+                remainder = (UInt32)(i << 23);
+                if ((remainder & 0x40000000) != 0)
+                    remainder = remainder ^ 0x40001080;
+                if ((remainder & 0x20000000) != 0)
+                    remainder = remainder ^ 0x20000840;
+                if ((remainder & 0x10000000) != 0)
+                    remainder = remainder ^ 0x10000420;
+                if ((remainder & 0x8000000) != 0)
+                    remainder = remainder ^ 0x08000210;
+                if ((remainder & 0x4000000) != 0)
+                    remainder = remainder ^ 0x04000108;
+                if ((remainder & 0x2000000) != 0)
+                    remainder = remainder ^ 0x02000084;
+                if ((remainder & 0x1000000) != 0)
+                    remainder = remainder ^ 0x01000042;
+                if ((remainder & 0x800000) != 0)
+                    remainder = remainder ^ 0x00800021;
 
                 // The remainder lies below bit 16, so this cast drops nothing.
-                m_O151Table[i] = (UInt16)(v0);
+                m_O151Table[i] = (UInt16)remainder;
                 i++;
             }
             while (i < 256);

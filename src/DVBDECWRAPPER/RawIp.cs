@@ -49,7 +49,7 @@ namespace DVBDECWRAPPER
                 if (m_Opened)
                     return false;
                 m_RawTxSocket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.Raw);
-                m_RawTxSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AcceptConnection, true);
+                m_RawTxSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.HeaderIncluded, true);
                 m_Opened = true;
                 m_FixedDstAddr = null;
                 m_SourceAddr = null;
@@ -127,27 +127,27 @@ namespace DVBDECWRAPPER
                 return false;
             UInt32 len;
 
-            int j = *(pAlp + 0);
-            int j1 = *(pAlp + 1);
-            len = (UInt32)((((j & 0x7)) << 8) + j1);
-            UInt32 pt = (UInt32)(j >> 5);
+            int byte0 = *(pAlp + 0);
+            int byte1 = *(pAlp + 1);
+            len = (UInt32)((((byte0 & 0x7)) << 8) + byte1);
+            UInt32 pt = (UInt32)(byte0 >> 5);
             if (pt == 4)
                 len += 5;
             else if (pt == 6)
                 len += 2;
             else if (pt == 7)
             {
-                int v1 = ((j >> 1) & 0xf);
-                int lis = (v1 != 0) ? v1 : 16;
-                int hef = (j & 1);
+                int lisBits = ((byte0 >> 1) & 0xf);
+                int lis = (lisBits != 0) ? lisBits : 16;
+                int hef = (byte0 & 1);
                 bool fragmented = false;
                 len = 1;
                 if (hef != 0)
                 {
                     len = 2;
-                    if ((j1 >> 7) != 0 && lis > 1)
+                    if ((byte1 >> 7) != 0 && lis > 1)
                     {
-                        len = (UInt32)((lis - 1) * 184 + (189));
+                        len = (UInt32)((lis - 1) * 184 + 189);
                         fragmented = true;
                     }
                 }
@@ -157,26 +157,26 @@ namespace DVBDECWRAPPER
             }
             else
             {
-                byte nHiLis = (byte)((j & 0x18));
+                byte nHiLis = (byte)(byte0 & 0x18);
                 if (nHiLis == 0)
                     len += 2;
                 else if (nHiLis == 8)
                 {
                     if (PacketSize < 3)
                         return false;
-                    int v0 = 3;
-                    int k = *(pAlp + 2);
-                    len = (UInt32)(((k & 0xf8) << 8) + len + 3);
-                    if ((k & 2) != 0)
+                    int headerLength = 3;
+                    int byte2 = *(pAlp + 2);
+                    len = (UInt32)(((byte2 & 0xf8) << 8) + len + 3);
+                    if ((byte2 & 2) != 0)
                     {
                         len++;
-                        v0 = 4;
+                        headerLength = 4;
                     }
-                    if ((k & 1) != 0)
+                    if ((byte2 & 1) != 0)
                     {
-                        if (v0 + 1 >= PacketSize)
+                        if (headerLength + 1 >= PacketSize)
                             return false;
-                        len = (UInt32)(*(pAlp + v0 + 1) + len + 3);
+                        len = (UInt32)(*(pAlp + headerLength + 1) + len + 3);
                     }
                 }
                 else if (nHiLis == 0x10)
@@ -184,31 +184,31 @@ namespace DVBDECWRAPPER
                     if (PacketSize < 3)
                         return false;
                     len += 3;
-                    int v3 = 3;
-                    int l = *(pAlp + 2);
-                    if ((l & 2) != 0)
+                    int headerLength = 3;
+                    int byte2 = *(pAlp + 2);
+                    if ((byte2 & 2) != 0)
                     {
                         len++;
-                        v3 = 4;
+                        headerLength = 4;
                     }
-                    if ((l & 1) != 0)
+                    if ((byte2 & 1) != 0)
                     {
-                        if (v3 + 1 >= PacketSize)
+                        if (headerLength + 1 >= PacketSize)
                             return false;
-                        len = (UInt32)(*(pAlp + v3 + 1) + len + 3);
+                        len = (UInt32)(*(pAlp + headerLength + 1) + len + 3);
                     }
                 }
                 else if (nHiLis == 0x18)
                 {
                     if (PacketSize < 3)
                         return false;
-                    int m = *(pAlp + 2);
-                    len = (UInt32)((((((m >> 1) & 7) * 12) + 16) >> 3) + len + 3);
-                    if ((m & 1) != 0)
+                    int byte2 = *(pAlp + 2);
+                    len = (UInt32)((((((byte2 >> 1) & 7) * 12) + 16) >> 3) + len + 3);
+                    if ((byte2 & 1) != 0)
                         len++;
                 }
             }
-            return ((UInt32)PacketSize == len) ? true : false;
+            return (UInt32)PacketSize == len;
         }
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
