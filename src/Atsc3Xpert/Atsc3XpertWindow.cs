@@ -88,7 +88,7 @@ namespace Atsc3Xpert
         _dec.DemodData.CurrentPlpId = 0;
         // The frequency is stored in Hz in the settings but shown in MHz: 474000000 Hz appears as
         // 474.000 in the control, which has three decimals and a range of 40 to 1000.
-        _freqMHz.Value = (decimal)Atsc3Xpert.Properties.Settings.Default.Frequency / 1000000;
+        _freqMHz.Value = Atsc3Xpert.Properties.Settings.Default.Frequency / 1000000;
 
         _dec.IpForwarding = Atsc3Xpert.Properties.Settings.Default.IPForwarding;
 
@@ -552,7 +552,7 @@ namespace Atsc3Xpert
           _dec.Close();
         }
         
-        Dispatcher.Invoke((DispatcherPriority.Normal), new Action(delegate ()
+        Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
         {
           System.Windows.Application.Current.Shutdown();
         }));
@@ -604,7 +604,7 @@ namespace Atsc3Xpert
             w.Mode = StreamXpert.Mode.ATSC3;
             w.KoreanMode = _dec.KoreanMode;
             w.AlpEnabled = true;
-            w.Endpoint = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 1234);
+            w.Endpoint = DemodHandler.SxEndpoint;
           };
           _streamXpertProcess = StreamXpert.Application.Start();
         }

@@ -114,17 +114,15 @@ namespace Atsc3Xpert
 			// Refuses the whole write rather than storing part of it.
 			if (len > Free())
 				throw new System.Exception("Data does not fit");
-			int e  = len;
-			int p = System.Math.Min(e, BufSize() - _wrIdx);
+			int p = System.Math.Min(len, BufSize() - _wrIdx);
 			System.Array.Copy(src, idx, _buf, _wrIdx, p);
 			IncrWrIdx(p);
 			idx += p;
 			len -= p;
-			e -= p;
-			if (e == 0)
+			if (len == 0)
 				return;
-			System.Array.Copy(src, idx, _buf, _wrIdx, e);
-			IncrWrIdx(e);
+			System.Array.Copy(src, idx, _buf, _wrIdx, len);
+			IncrWrIdx(len);
 		}
 	}
 }

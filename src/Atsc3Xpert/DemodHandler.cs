@@ -22,7 +22,7 @@ namespace Atsc3Xpert
         /// <summary>
         /// Where the StreamXpert analyzer listens for ALP, as its config is written.
         /// </summary>
-        private static readonly IPEndPoint SxEndpoint = new IPEndPoint(IPAddress.Loopback, 1234);
+        public static readonly IPEndPoint SxEndpoint = new IPEndPoint(IPAddress.Loopback, 1234);
 
         /// <summary>
         /// The ticker spreads 120 samples over its width.

@@ -27,8 +27,8 @@ namespace StreamXpert
             {
                 // The config lives in the shared all-users documents folder, not the current
                 // user's.
-                string mydocuments = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
-                return string.Format(@"{0}\DekTec\StreamXpert\StreamXpert.sxc", mydocuments);
+                string commonDocuments = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
+                return string.Format(@"{0}\DekTec\StreamXpert\StreamXpert.sxc", commonDocuments);
             }
         }
 

@@ -116,16 +116,14 @@ namespace StreamXpert
             var devices = document.SelectNodes(query);
             foreach (XmlNode d in devices)
             {
-                string standardmode2 = d["Standard"].Attributes["mode"].Value;
-                if ((mode == Mode.ATSC3) && standardmode2.StartsWith("atsc3."))
+                string standardMode = d["Standard"].Attributes["mode"].Value;
+                if ((mode == Mode.ATSC3) && standardMode.StartsWith("atsc3."))
                 {
                     device = d;
                 }
-                else if (mode == Mode.DVB && (standardmode2 == "dvb" || standardmode2 == "atsc" || standardmode2 == "isdb"))
+                else if (mode == Mode.DVB && (standardMode == "dvb" || standardMode == "atsc" || standardMode == "isdb"))
                 {
-                    {
-                        device = d;
-                    }
+                    device = d;
                 }
             }
             return device;
@@ -195,17 +193,17 @@ namespace StreamXpert
         public void SetMruDevice(string path, Mode mode)
         {
             // adapt path for ATSC3
-            string path2 = string.Format("atsc3${0}", path);
+            string mruPath = string.Format("atsc3${0}", path);
             if (mode == Mode.DVB)
             {
-                path2 = path;
+                mruPath = path;
             }
 
             // select MRU device tag and set 'path'
             XmlNode mruDevice = document.SelectSingleNode("/StreamXpertConfig/MruSettings/Device");
             if (mruDevice != null)
             {
-                mruDevice.Attributes["path"].Value = path2;
+                mruDevice.Attributes["path"].Value = mruPath;
             }
         }
 

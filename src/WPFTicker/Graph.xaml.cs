@@ -55,7 +55,7 @@ namespace WPFTicker
         {
 
             //  draw the initial grid lines for log scale
-            Line horizLine = new Line();
+            Line horizLine;
             // A value v sits height * ln(v) / ln(50) above the bottom, so 1 is on the bottom edge
             // and 50 on the top. With height 100, the line for 10 lies 58.9 up, at Y = 41.1.
             double[] horizLinePos = new double[] { 1, 2, 5, 10, 20, 50 };
@@ -255,7 +255,7 @@ namespace WPFTicker
                     // Cycles from 1 to pointsPerTimetItverval. The grid moves one sample step left
                     // per call, then jumps back a spacing, with each line taking its right-hand
                     // neighbour's place.
-                    _timePoint = (_timePoint + 1) > pointsPerTimetItverval ? _timePoint = 1 : _timePoint + 1;
+                    _timePoint = (_timePoint + 1) > pointsPerTimetItverval ? 1 : _timePoint + 1;
                     _timeLabelOffset += horizIncr;
                 }
 
@@ -328,7 +328,7 @@ namespace WPFTicker
             Graph graph = (Graph)d;
             if (e.NewValue != null && e.OldValue != null)
             {
-                bool isNewValue = e.OldValue != e.NewValue ? true : false;
+                bool isNewValue = e.OldValue != e.NewValue;
                 if (isNewValue)
                 {
                     ((ThreadSafeObservableCollection<GraphDataItem>)e.OldValue).CollectionChanged -= graph.DataValues_CollectionChanged;
